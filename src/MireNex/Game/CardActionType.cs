@@ -1,0 +1,14 @@
+using MireNex.Interaction;
+using UnityEngine;
+
+namespace MireNex.Game
+{
+    /// <summary>
+    /// The two moves available on a turn: take a card or stop.
+    /// </summary>
+    public enum CardActionType
+    {
+        Draw,
+        Stand
+    }
+}
