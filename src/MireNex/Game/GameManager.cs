@@ -6,6 +6,7 @@ using MireNex.Interaction;
 using DG.Tweening;
 using TMPro;
 using UnityEngine.SceneManagement;
+using MireNex.Player;
 
 namespace MireNex.Game
 {

@@ -1,5 +1,4 @@
 using System;
-using MireNex.Deck;
 using MireNex.Interaction;
 using UnityEngine;
 using DG.Tweening;

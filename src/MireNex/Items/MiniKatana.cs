@@ -3,6 +3,7 @@ using System.Linq;
 using MireNex.Game;
 using MireNex.Interaction;
 using DG.Tweening;
+using MireNex.Player;
 
 namespace MireNex.Items
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
+using MireNex.Player;
 
 namespace MireNex.UI
 {
