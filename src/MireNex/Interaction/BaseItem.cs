@@ -12,12 +12,12 @@ namespace MireNex.Interaction
         protected abstract void ExecuteAction(bool isPlayer);
 
         /// <summary>
-        /// A suppressed player gets no action and no destruction, so the item stays on the table
-        /// for later use.
+        /// A suppressed side, player or AI, gets no action and no destruction, so the item stays on
+        /// the table for later use.
         /// </summary>
         public override void Interact(bool isPlayer = true)
         {
-            if (GameManager.Instance != null && GameManager.Instance.IsPlayerSuppressed)
+            if (GameManager.Instance != null && (isPlayer ? GameManager.Instance.IsPlayerSuppressed : GameManager.Instance.IsAISuppressed))
             {
                 Debug.Log("Interaction suppressed for item: " + objectName);
                 return;
