@@ -21,6 +21,7 @@ namespace MireNex.Game
         /// Minus one marks no returnable card; real card values start at 1.
         /// </summary>
         private int _lastPlayerCard = -1;
+        private GameObject _lastPlayerCardObject;
 
         public bool playerStood;
         public bool aiStood;
@@ -225,7 +226,7 @@ namespace MireNex.Game
         }
 
         /// <summary>
-        /// Undoes the score and deck part of the last draw; the card object stays in its slot.
+        /// Undoes the last draw: its points, its place on the deck and its card object on the table.
         /// </summary>
         public void ReturnLastPlayerCard()
         {
@@ -238,6 +239,7 @@ namespace MireNex.Game
             playerScore -= _lastPlayerCard;
 
             playerDeck.Insert(0, _lastPlayerCard);
+            Destroy(_lastPlayerCardObject);
 
             Debug.Log($"Returned card {_lastPlayerCard} to deck. New score: {playerScore}");
 
@@ -286,6 +288,8 @@ namespace MireNex.Game
             // Card is added before CardInteractable because the latter requires a Card and its
             // Start reads it.
             cardObj.AddComponent<Card>().Value = cardValue;
+            if (_firstPlayerCard == null) _firstPlayerCard = cardObj.GetComponent<Card>();
+            _lastPlayerCardObject = cardObj;
             cardObj.AddComponent<Outline>();
             cardObj.AddComponent<CardInteractable>();
 
