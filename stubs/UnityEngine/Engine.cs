@@ -139,7 +139,6 @@ namespace UnityEngine
                     }
                 }
             }
-            go.transform.SetParent(null, true);
             foreach (GameObject g in doomed)
             {
                 g._destroyed = true;
@@ -150,6 +149,7 @@ namespace UnityEngine
                 }
                 _objects.Remove(g);
             }
+            go.transform.SetParent(null, true);
             _coroutines.RemoveAll(c => c.Owner._destroyed);
         }
 
