@@ -19,7 +19,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
     }
 
@@ -67,7 +66,7 @@ namespace UnityEngine
                     float distance = -b - (float)Math.Sqrt(discriminant);
                     if (distance < 0f || distance > maxDistance || (found && distance >= hitInfo.distance)) continue;
                     found = true;
-                    hitInfo = new RaycastHit { collider = sphere, distance = distance, point = ray.origin + ray.direction * distance };
+                    hitInfo = new RaycastHit { collider = sphere, distance = distance };
                 }
             }
             return found;
