@@ -10,6 +10,7 @@ public static class Program
     public static void Main()
     {
         var host = new Host();
+        Console.WriteLine("MireNex: main menu. Commands: click NAME, press NAME, wait SECONDS (README.md lists the names).");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
