@@ -244,24 +244,18 @@ namespace UnityEngine
 
     public static class Time
     {
-        private static float _timeScale = 1f;
-
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
 
-        public static float timeScale
-        {
-            get { return _timeScale; }
-            set { _timeScale = value; }
-        }
+        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float seconds)
         {
             frameCount++;
             unscaledDeltaTime = seconds;
-            deltaTime = seconds * _timeScale;
+            deltaTime = seconds * timeScale;
             time += deltaTime;
         }
 
@@ -269,7 +263,7 @@ namespace UnityEngine
         {
             time = deltaTime = unscaledDeltaTime = 0f;
             frameCount = 0;
-            _timeScale = 1f;
+            timeScale = 1f;
         }
     }
 
@@ -404,7 +398,7 @@ namespace UnityEngine
                 {
                     case WaitForSeconds _: return Time.time >= _resumeAt;
                     case WaitUntil until: return until._predicate();
-                    case Coroutine nested: return nested.Done || !Engine.IsRunning(nested);
+                    case Coroutine nested: return !Engine.IsRunning(nested);
                     default: return true;
                 }
             }

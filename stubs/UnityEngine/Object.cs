@@ -219,24 +219,20 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();
-            Collect(this, found);
+            foreach (GameObject go in Subtree())
+            {
+                if (go.activeInHierarchy) found.AddRange(go.GetComponents<T>());
+            }
             return found.ToArray();
         }
 
-        private static void Collect<T>(GameObject go, List<T> found)
-        {
-            if (!go.activeInHierarchy) return;
-            found.AddRange(go.GetComponents<T>());
-            foreach (Transform child in go.transform) Collect(child.gameObject, found);
-        }
-
+        /// <summary>
+        /// This object and every child below it, active or not, depth first.
+        /// </summary>
         internal GameObject[] Subtree()
         {
             var all = new List<GameObject> { this };
-            for (int i = 0; i < all.Count; i++)
-            {
-                foreach (Transform child in all[i].transform) all.Add(child.gameObject);
-            }
+            foreach (Transform child in transform) all.AddRange(child.gameObject.Subtree());
             return all.ToArray();
         }
 
