@@ -157,7 +157,8 @@ public static class Scenes
         Set(distributor, "playerItemPool", playerPool);
         Set(distributor, "aiItemPool", aiPool);
 
-        // The game manager with its lives (in front of the player), panels and game-over katana.
+        // The game manager with its lives (in front of the player; only Lives3 shows at the
+        // start), panels and game-over katana.
         GameManager manager = Make("GameManager").AddComponent<GameManager>();
         manager.cardController = cards;
         manager.opponentAI = opponent;
@@ -166,7 +167,9 @@ public static class Scenes
         string[] sites = { "siteAObject", "siteBObject", "siteCObject" };
         for (int i = 0; i < 3; i++)
         {
-            Set(manager, sites[i], Make("Lives" + (3 - i), lives));
+            GameObject life = Make("Lives" + (3 - i), lives);
+            life.SetActive(i == 0);
+            Set(manager, sites[i], life);
         }
         Transform canvas = Make("Canvas", ui: true).transform;
         GameObject roundOver = Make("RoundOver", canvas, ui: true);
@@ -260,7 +263,8 @@ public static class Scenes
 
     /// <summary>
     /// An object the player can point at: a sphere on the interactable layer, its title and
-    /// description, a selection panel above it with both texts, and its sounds.
+    /// description, a selection panel above it with both texts (hidden until it is pointed at),
+    /// and its sounds.
     /// </summary>
     private static T Interactable<T>(string name, Transform parent, float x, float y, float z, float radius,
         string title, string description) where T : InteractableObject
@@ -272,6 +276,7 @@ public static class Scenes
         Set(target, "objectName", title);
         Set(target, "objectDescription", description);
         GameObject selection = Make("Selection", go.transform, 0f, 0.25f, 0f, ui: true);
+        selection.SetActive(false);
         Set(target, "selectionVisual", selection);
         Set(target, "titleText", Label("Title", selection.transform));
         Set(target, "descriptionText", Label("Description", selection.transform));

@@ -18,6 +18,7 @@ namespace UnityEngine
         private static readonly List<(MonoBehaviour target, string method, float time)> _invokes =
             new List<(MonoBehaviour, string, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<GameObject, bool> _switched = new Dictionary<GameObject, bool>();
         private static string _pendingScene;
         private static int _hold;
 
@@ -37,6 +38,7 @@ namespace UnityEngine
             _destroyQueue.Clear();
             _coroutines.Clear();
             _invokes.Clear();
+            _switched.Clear();
             _pendingScene = null;
             _hold = 0;
             QuitRequested = false;
@@ -50,8 +52,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs one frame: Start, Update, Invokes, coroutines, tweens, then the destroys and the
-        /// scene load that are due at the end of the frame.
+        /// Runs one frame: Start, Update, Invokes, coroutines, tweens, then the destroys, what was
+        /// switched on or off, and the scene load that are due at the end of the frame.
         /// </summary>
         public static void Step(float seconds)
         {
@@ -87,6 +89,15 @@ namespace UnityEngine
                 _destroyQueue.RemoveAt(0);
                 DestroyNow(go);
             }
+            // What would appear or disappear, as it stands at the end of the frame.
+            foreach (KeyValuePair<GameObject, bool> switched in _switched)
+            {
+                GameObject go = switched.Key;
+                if (go._destroyed || go.activeSelf == switched.Value) continue;
+                Transform parent = go.transform.parent;
+                Debug.Log($"[{(go.activeSelf ? "shown" : "hidden")}] {(parent != null ? parent.name + "/" : "")}{go.name}");
+            }
+            _switched.Clear();
             if (_pendingScene != null) LoadPendingScene();
         }
 
@@ -95,6 +106,11 @@ namespace UnityEngine
         internal static void Register(GameObject go) => _objects.Add(go);
 
         internal static void Register(MonoBehaviour behaviour) => _behaviours.Add(behaviour);
+
+        /// <summary>
+        /// Keeps the state an object had before its first switch in this frame.
+        /// </summary>
+        internal static void Switched(GameObject go, bool wasActive) => _switched.TryAdd(go, wasActive);
 
         internal static void QueueDestroy(GameObject go)
         {
@@ -122,6 +138,7 @@ namespace UnityEngine
             {
                 if (go.transform.parent == null) Refresh(go);
             }
+            _switched.Clear();
         }
 
         private static void DestroyNow(GameObject go)

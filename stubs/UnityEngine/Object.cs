@@ -154,6 +154,7 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
+            Engine.Switched(this, _activeSelf);
             _activeSelf = value;
             Engine.Refresh(this);
         }
