@@ -74,13 +74,15 @@ public class GameFlowTests
     }
 
     [Theory]
-    [InlineData(2, false, "KitsuneHappy")]
-    [InlineData(3, true, "TenguNeutral")]
-    [InlineData(10, false, "OniNeutral")]
-    public void TheOpponentDrawsOrStandsByItsLevelAndWearsTheMaskOfItsTier(int rounds, bool draws, string mask)
+    [InlineData(2, 21, false, "KitsuneHappy")]
+    [InlineData(3, 21, true, "TenguNeutral")]
+    [InlineData(10, 21, false, "OniNeutral")]
+    [InlineData(10, 24, true, "OniNeutral")]
+    public void TheOpponentDrawsOrStandsByItsLevelAndWearsTheMaskOfItsTier(int rounds, int target, bool draws, string mask)
     {
         using var game = new Game();
         game.Set(game.Manager, "RoundsSurvived", rounds);
+        game.Cards.scoreToReach = target;
         game.Cards.aiScore = 16;
         game.Cards.aiDeck = new System.Collections.Generic.List<int> { 6, 1, 2, 3, 4 };
         game.Do("click Stand");

@@ -62,6 +62,13 @@ public class ItemTests
         Assert.Equal(21, game.Cards.playerScore);
         Assert.Equal(card, game.Cards.playerDeck[0]);
         Assert.Equal(GameState.PlayerTurn, game.Manager.GetCurrentState());
+        clock = game.Give("RelojWadokei");
+        game.Do("click Draw", "wait 1");
+        game.Cards.aiScore = 19;
+        game.Do("click Stand", "wait 1");
+        game.Host.Click(clock.transform.parent.name);
+        Assert.True(game.Cards.playerStood);
+        Assert.Equal(GameState.RoundEnd, game.Manager.GetCurrentState());
     }
 
     [Fact]
@@ -84,6 +91,9 @@ public class ItemTests
         Assert.True(Vector3.Distance(seat, camera.position) < 0.01f);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.True(bandana == null);
+        game.Use(game.Give("RelojWadokei"));
+        Assert.True(mine != null);
+        Assert.Equal(theirs.Value, game.Cards.playerScore);
     }
 
     [Fact]

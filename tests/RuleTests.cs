@@ -45,6 +45,11 @@ public class RuleTests
         Assert.Equal(0, GameObject.Find("PlayerCardSlot0").transform.childCount);
         game.Do("click Draw");
         Assert.Equal(new[] { card }, game.Cards.playerCardSlots.SelectMany(slot => slot.GetComponentsInChildren<MireNex.Game.Card>()).Select(c => c.Value));
+        game.Do("wait 1");
+        game.Use(game.Give("MiniKatana"));
+        game.Do("click PlayerCardSlot0");
+        game.Use(game.Give("RelojWadokei"));
+        Assert.Equal(0, game.Cards.playerScore);
     }
 
     private static string ScoreText() => GameObject.Find("ScoreText").GetComponent<TMP_Text>().text;

@@ -244,8 +244,8 @@ namespace MireNex.Game
             Debug.Log($"Returned card {_lastPlayerCard} to deck. New score: {playerScore}");
 
             // A bust player is revived only while the reduced score is within target, for example
-            // 25 minus 6 against 21 gives 19.
-            if (playerStood && playerScore <= scoreToReach)
+            // 25 minus 6 against 21 gives 19. A player who stood within target keeps standing.
+            if (playerStood && playerScore + _lastPlayerCard > scoreToReach && playerScore <= scoreToReach)
             {
                 playerStood = false;
                 if (GameManager.Instance.GetCurrentState() == GameState.RoundEnd)
@@ -360,6 +360,8 @@ namespace MireNex.Game
 
             playerScore = playerScore - pVal + aVal;
             aiScore = aiScore - aVal + pVal;
+            // A last card the player gives away is no longer theirs to return.
+            if (playerCard.gameObject == _lastPlayerCardObject) _lastPlayerCard = -1;
 
             Transform pSlot = playerCard.transform.parent;
             Transform aSlot = aiCard.transform.parent;
@@ -390,6 +392,8 @@ namespace MireNex.Game
                 // Only the difference is applied: changing a 10 to a 2 lowers the owning score by
                 // 8.
                 playerScore = playerScore - oldValue + newValue;
+                // A returned last card takes back the value it has now.
+                if (card.gameObject == _lastPlayerCardObject) _lastPlayerCard = newValue;
                 Debug.Log($"Player card value changed from {oldValue} to {newValue}. New Player Score: {playerScore}");
             }
             else

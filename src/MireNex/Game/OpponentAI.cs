@@ -148,10 +148,10 @@ namespace MireNex.Game
             if (cardController.aiDeck.Count > 0)
             {
                 // Takes the front of aiDeck as the next card and draws only if the total would
-                // stay at or under 21.
+                // stay at or under scoreToReach.
                 int nextCard = cardController.aiDeck[0];
                 
-                if (cardController.aiScore + nextCard <= 21)
+                if (cardController.aiScore + nextCard <= cardController.scoreToReach)
                 {
                     cardController.AIDraw();
                     return;
