@@ -96,17 +96,21 @@ public class ItemTests
         Assert.Equal(theirs.Value, game.Cards.playerScore);
     }
 
-    [Fact]
-    public void TheOpponentsBandanaTakesThePlayersHighestCardForItsLowest()
+    [Theory]
+    [InlineData(new[] { 2, 9 }, new[] { 3, 7, 1 }, 21, new[] { 2, 3 })]
+    [InlineData(new[] { 2, 3 }, new[] { 5, 7, 1 }, 21, new[] { 2, 3 })]
+    [InlineData(new[] { 2, 11 }, new[] { 10, 12, 1 }, 24, new[] { 2, 10 })]
+    public void TheOpponentsBandanaTakesThePlayersHighestCardForItsLowestOnlyForAGain(int[] mine, int[] theirs, int target, int[] kept)
     {
         using var game = new Game();
-        game.Cards.playerDeck = new List<int> { 2, 9 };
-        game.Cards.aiDeck = new List<int> { 3, 7, 1 };
+        game.Cards.playerDeck = new List<int>(mine);
+        game.Cards.aiDeck = new List<int>(theirs);
+        game.Cards.scoreToReach = target;
         game.Do("click Draw", "wait 1", "click Draw", "wait 1");
         game.Give("BandanaShinobi", false);
         game.Do("click Stand", "wait 1");
-        Assert.Equal(new[] { 2, 3 }, new[] { game.CardIn("PlayerCardSlot0").Value, game.CardIn("PlayerCardSlot1").Value });
-        Assert.Equal(5, game.Cards.playerScore);
+        Assert.Equal(kept, new[] { game.CardIn("PlayerCardSlot0").Value, game.CardIn("PlayerCardSlot1").Value });
+        Assert.Equal(kept[0] + kept[1], game.Cards.playerScore);
     }
 
     [Fact]
@@ -174,10 +178,12 @@ public class ItemTests
         game.Cards.aiDeck = new List<int> { 3, 9, 1 };
         game.Do("click Draw", "wait 1", "click Draw", "wait 1");
         game.Use(game.Give("MiniKatana"));
-        game.Do("click AICardSlot0");
+        game.Host.Click("AICardSlot0");
+        game.Host.Click("AICardSlot1");
         Card cut = game.CardIn("AICardSlot0");
         Assert.Equal(2, cut.Value);
         Assert.Equal(11, game.Cards.aiScore);
+        game.Host.Wait(1f);
         Assert.True(cut.transform.Find("VFX_KatanaAnimation").gameObject.activeSelf);
         game.Give("MiniKatana", false);
         game.Do("click Stand", "wait 1");

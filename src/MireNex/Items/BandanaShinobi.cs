@@ -97,6 +97,9 @@ namespace MireNex.Items
             {
                 Debug.LogError("BandanaShinobi: Camera positions or lookAtTarget not found!");
                 _isItemActive = false;
+                _state = ShinobiState.Inactive;
+                Cursor.lockState = CursorLockMode.Locked;
+                Cursor.visible = false;
                 if (_cameraController != null)
                     _cameraController.enabled = true;
                 return;
@@ -128,10 +131,10 @@ namespace MireNex.Items
             if (playerCards.Count == 0 || aiCards.Count == 0) return;
             Card bestPlayerCard = null;
             Card bestAICard = null;
-            // When the AI is over 21, it gives away its highest card and takes the player's
-            // lowest, which gives the largest drop. For example, with a score of 25, giving a 10
-            // and taking a 2 leaves 17.
-            if (controller.aiScore > 21)
+            // When the AI is over scoreToReach, it gives away its highest card and takes the
+            // player's lowest, which gives the largest drop. For example, with a score of 25
+            // against 21, giving a 10 and taking a 2 leaves 17.
+            if (controller.aiScore > controller.scoreToReach)
             {
                 bestAICard = aiCards.OrderByDescending(c => c.Value).First(); // Lower AI score
                 bestPlayerCard = playerCards.OrderBy(c => c.Value).First();
@@ -143,8 +146,9 @@ namespace MireNex.Items
                 // leaves 20.
                 bestAICard = aiCards.OrderBy(c => c.Value).First();
                 bestPlayerCard = playerCards.OrderByDescending(c => c.Value).First(); // Raise AI score
-                // Only swap if AI score after swap is <= 21
-                if (controller.aiScore - bestAICard.Value + bestPlayerCard.Value > 21)
+                // Only swap if the AI gains and its score after the swap stays within scoreToReach
+                if (bestPlayerCard.Value <= bestAICard.Value ||
+                    controller.aiScore - bestAICard.Value + bestPlayerCard.Value > controller.scoreToReach)
                 {
                     // No swap that helps without busting, end the action
                     return;

@@ -140,6 +140,8 @@ namespace MireNex.Items
 
         private void EndAction()
         {
+            // Clicks stop counting at once, while the camera still animates back.
+            _isItemActive = false;
             // The camera and cursor are only changed in the player flow, so only the player flow
             // animates back before destroying the item.
             if (_isPlayerAction)
@@ -151,13 +153,11 @@ namespace MireNex.Items
                             _cameraController.enabled = true;
                         Cursor.lockState = CursorLockMode.Locked;
                         Cursor.visible = false;
-                        _isItemActive = false;
                         Destroy(this.gameObject);
                     });
             }
             else
             {
-                _isItemActive = false;
                 Destroy(this.gameObject);
             }
         }
