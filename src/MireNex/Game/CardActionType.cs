@@ -1,6 +1,3 @@
-using MireNex.Interaction;
-using UnityEngine;
-
 namespace MireNex.Game
 {
     /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using MireNex.Items;
-using MireNex.Interaction;
 using DG.Tweening;
 using TMPro;
 using UnityEngine.SceneManagement;

@@ -1,10 +1,3 @@
-using System;
-using MireNex.Interaction;
-using UnityEngine;
-using DG.Tweening;
-using TMPro;
-using Random = UnityEngine.Random;
-
 namespace MireNex.Game
 {
     /// <summary>

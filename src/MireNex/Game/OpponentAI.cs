@@ -1,9 +1,5 @@
 using System;
-using DG.Tweening;
-using MireNex.Interaction;
-using TMPro;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 namespace MireNex.Game
 {

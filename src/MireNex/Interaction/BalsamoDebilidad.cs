@@ -1,6 +1,5 @@
 using UnityEngine;
 using MireNex.Game;
-using MireNex.Interaction;
 
 namespace MireNex.Interaction
 {

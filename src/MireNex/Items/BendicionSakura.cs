@@ -1,5 +1,4 @@
 using UnityEngine;
-using MireNex.Game;
 using MireNex.Interaction;
 
 namespace MireNex.Items
