@@ -159,10 +159,10 @@ namespace MireNex.Game
                     playerLives -= loss;
                     Debug.Log($"Player lost {loss} life! Lives remaining: {playerLives}");
                     
-                    // Gestión de Vidas (Gestión de Vidas)
+                    // Gestión de Vidas
                     if (playerLives <= 0)
                     {
-                        bool dLives = false;
+                        bool revived = false;
                         if (itemDistributor != null)
                         {
                             // The blessing is checked only when lives hit zero; reviving sets
@@ -174,13 +174,13 @@ namespace MireNex.Game
                                 sakura.PlayActivationSound();
                                 itemDistributor.ConsumeItem<BendicionSakura>(true);
                                 Debug.Log("Bendicion Sakura activated! Player revived with 1 life.");
-                                dLives = true;
+                                revived = true;
                             }
                         }
 
                         // GameOver ends both GameLoop and the tension loop; yield break skips the
                         // round-end pause and flag reset.
-                        if (!dLives)
+                        if (!revived)
                         {
                             UpdateLifeVisuals();
                             currentState = GameState.GameOver;

@@ -331,7 +331,6 @@ namespace MireNex.Game
         {
             var targetSlots = isPlayer ? slotPositions : aiSlotPositions;
             var targetOrder = isPlayer ? _playerItemsOrder : _aiItemsOrder;
-            var targetReserved = isPlayer ? _reservedPlayerSlots : _reservedAISlots;
 
             // Reservations are left as they are, so items already in flight still land in their
             // slots after the clear.

@@ -11,15 +11,15 @@ namespace MireNex.Interaction
         {
             // Integer Random.Range excludes the max, so 1 to 3 points are removed from the side
             // using the item.
-            int tempValue = Random.Range(1, 4);
+            int points = Random.Range(1, 4);
         
             if (isPlayer)
             {
-                GameManager.Instance.cardController.playerScore -= tempValue;
+                GameManager.Instance.cardController.playerScore -= points;
             }
             else
             {
-                GameManager.Instance.cardController.aiScore -= tempValue;
+                GameManager.Instance.cardController.aiScore -= points;
             }
             
             AudioSource.PlayClipAtPoint(balsamoDebilidadSFX, Camera.main.transform.position);

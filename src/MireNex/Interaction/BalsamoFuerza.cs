@@ -10,15 +10,15 @@ namespace MireNex.Interaction
         protected override void ExecuteAction(bool isPlayer)
         {
             // The integer max is exclusive, so 1 to 3 points are added to the side using the item.
-            int tempValue = Random.Range(1, 4);
+            int points = Random.Range(1, 4);
             
             if (isPlayer)
             {
-                GameManager.Instance.cardController.playerScore += tempValue;
+                GameManager.Instance.cardController.playerScore += points;
             }
             else
             {
-                GameManager.Instance.cardController.aiScore += tempValue;
+                GameManager.Instance.cardController.aiScore += points;
             }
             AudioSource.PlayClipAtPoint(balsamoFuerzaSFX, Camera.main.transform.position);
         }

@@ -185,7 +185,7 @@ namespace MireNex.Items
                     _playerCard = card;
                     // Play card selection sound
                     AudioSource.PlayClipAtPoint(cardselectionSound, Camera.main.transform.position);
-                    MoveToState2();
+                    MoveToPos2();
                 }
                 // else, ignore
             }
@@ -202,7 +202,7 @@ namespace MireNex.Items
             }
         }
 
-        private void MoveToState2()
+        private void MoveToPos2()
         {
             _state = ShinobiState.ToPos2;
             _mainCam.transform.DOMove(cameraPos2.position, moveDuration).SetEase(Ease.InOutQuad);
