@@ -184,15 +184,15 @@ public static class Scenes
         Sounds(manager);
 
         // Bells at the player's right, pause and score at the left, a lantern at the far left corner.
-        void Bell(string name, CardActionInteractable.CardActionType type, float x, float z, string title, string text)
+        void Bell(string name, CardActionType type, float x, float z, string title, string text)
         {
             CardActionInteractable bell = Interactable<CardActionInteractable>(name, null, x, 1f, z, SmallRadius, title, text);
             Set(bell, "actionType", type);
             Set(bell, "cardController", cards);
             Set(bell, "_timbreAnimator", bell.gameObject.AddComponent<Animator>());
         }
-        Bell("Draw", CardActionInteractable.CardActionType.Draw, 0.95f, -0.75f, "Pedir", "Toma otra carta.");
-        Bell("Stand", CardActionInteractable.CardActionType.Stand, 1.05f, -0.45f, "Plantarse", "No tomas más cartas.");
+        Bell("Draw", CardActionType.Draw, 0.95f, -0.75f, "Pedir", "Toma otra carta.");
+        Bell("Stand", CardActionType.Stand, 1.05f, -0.45f, "Plantarse", "No tomas más cartas.");
 
         GameObject pauseMenu = Make("PauseMenu", canvas, ui: true);
         UIPauseMenu pausePanel = pauseMenu.AddComponent<UIPauseMenu>();

@@ -5,11 +5,6 @@ namespace MireNex.Game
 {
     public class CardActionInteractable : InteractableObject
     {
-        public enum CardActionType
-        {
-            Draw, Stand
-        }
-
         [Header("Card Action")]
         [SerializeField] private CardActionType actionType;
         [SerializeField] private CardGameController cardController;
